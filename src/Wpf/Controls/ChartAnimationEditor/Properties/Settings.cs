@@ -1,0 +1,18 @@
+using System.Resources;
+
+namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.Properties {
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+
+        /// <summary>
+        /// Synchronized wraps the single instance so access from several threads is serialized.
+        /// </summary>
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default 
+        {
+            get { return defaultInstance; }
+        }
+    }
+}
