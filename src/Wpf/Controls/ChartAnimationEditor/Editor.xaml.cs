@@ -115,11 +115,10 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 			new PropertyMetadata("ru-RU", OnPropertyChanged));
 
 		/// <summary>
-		/// This is static, so it is shared by every Editor in the process. After any timeline
-		/// change in any instance, later ResultSettings values coming through the dependency
-		/// property are ignored.
+		/// After a timeline change in this editor, later ResultSettings values coming through the
+		/// dependency property are ignored.
 		/// </summary>
-		private static bool m_StartAnimation = true;
+		private bool m_StartAnimation = true;
 		#endregion
 
 		#region Fields
@@ -165,7 +164,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 		/// <summary>
 		/// Флаг, равный true, если идет анимация
 		/// </summary>
-		public bool IsAnimating { get { return false; } }
+		public bool IsAnimating { get { return diagramControl.IsAnimating; } }
 
 		/// <summary>
 		/// XAML-описание для анимации
@@ -174,9 +173,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 		{
 			get
 			{
-				// The getter always returns empty, so reading the property gives no loaded diagram
-				// back.
-				return String.Empty;
+				return m_LoadedXAML;
 			}
 			set
 			{
@@ -358,7 +355,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 				string serieIndex = animation.Attribute("For").Value;
 				int index = -1;
 				// "*" stands for all series at once and maps to index -1, which
-				// AddTimeLineSerieItem turns into a SeriesMain item instead of a Serie item.
+				// AddTimeLineSerieItem turns into a Series item instead of a Serie item.
 				if (serieIndex != "*")
 					index = Int32.Parse(serieIndex);
 				SerieElement serieElement = null;
@@ -655,7 +652,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 			var startPosition = TimeConverter.GetPixels(Double.Parse(begin));
 			var timeLineItem = new TimeLineItem(element.Title,
 										timeLineContainer.ActualWidth, width,
-										element.Index == -1 ? DiagramElement.SeriesMain : DiagramElement.Serie);
+										element.Index == -1 ? DiagramElement.Series : DiagramElement.Serie);
 			timeLineItem.Animation = (ChartEffectAnimation)Enum.Parse(typeof(ChartEffectAnimation), type, true);
 			timeLineItem.AnimationImageName = animationImage;
 			timeLineItem.List = timeLineContainer;
@@ -699,8 +696,8 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 
 		private List<SerieElement> GetSeries(string dgm)
 		{
-			// Returns null for empty XML, and the foreach in LoadData would then throw.
-			if (String.IsNullOrEmpty(dgm)) return null;
+			// Empty XML lists no series.
+			if (String.IsNullOrEmpty(dgm)) return new List<SerieElement>();
 			var doc = XDocument.Parse(dgm);
 			var seriesList = doc.Root.Descendants("serie")
 				.Select(x =>
@@ -1262,7 +1259,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 					// Incoming settings are applied only until the user first edits a timeline, so
 					// a round trip of the property cannot reload the timeline over the user's
 					// edits.
-					if (m_StartAnimation)
+					if (editor.m_StartAnimation)
 						editor.ResultSettings = (string)e.NewValue;
 				}
 				else if (e.Property == ClientCultureProperty)

@@ -854,4 +854,30 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
         #endregion // UpdateDragAdornerLocation
 
     }
+
+    /// <summary>
+    /// An attached flag that styles can trigger on. Its setter is internal, so only this assembly
+    /// changes it.
+    /// </summary>
+    public static class ListBoxItemDragState
+    {
+        /// <summary>
+        ///  A read-only attached property that indicates if the data item associated with
+        ///  this ListBoxItem is currently being dragged.
+        /// </summary>
+        public static readonly DependencyProperty IsBeingDraggedProperty =
+            DependencyProperty.RegisterAttached(
+                "IsBeingDragged",
+                typeof(bool),
+                typeof(ListBoxItemDragState),
+                new UIPropertyMetadata(false));
+
+        /// <summary>
+        /// Sets if data is being dragged
+        /// </summary>
+        internal static void SetIsBeingDragged(ListBoxItem item, bool value)
+        {
+            item.SetValue(IsBeingDraggedProperty, value);
+        }
+    }
 }
