@@ -14,6 +14,8 @@ namespace ChartAnimationEditor.Example
 		[STAThread]
 		public static void Main()
 		{
+			// The application comes first: the editor's icons are resolved against it.
+			var application = new Application();
 			var editor = new Editor { ClientCulture = "en-US" };
 			var window = new Window { Title = "Chart animation editor", Width = 1000, Height = 700, Content = editor };
 			window.Loaded += (o, e) =>
@@ -23,7 +25,7 @@ namespace ChartAnimationEditor.Example
 				editor.ResultSettings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Settings.xml"));
 			};
 			window.Closing += (o, e) => Console.WriteLine(editor.ResultSettings);
-			new Application().Run(window);
+			application.Run(window);
 		}
 	}
 }
