@@ -726,12 +726,24 @@ namespace Dorlalix.P5.Silverlight.ChartAnimationEditor.Animations
 		/// <param name="timeLineItems">Список свойств для анимации.</param>
 		private static void DisableUnavailableAnimations(DiagramElement selectedItem, StackPanel buttonsPanel, List<TimeLineItem> timeLineItems)
 		{
-			// The timeline list is taken but not consulted; availability depends only on the
-			// selected element.
+			// Availability follows the selected element; then the family of each animation that
+			// the timeline already holds for the element, its parent or its child group is disabled.
 			var availableAnimations = GetAvailableAnimations(selectedItem);
 			foreach (var button in buttonsPanel.Children.Cast<FrameworkElement>().Where(x => x is ToggleButton))
 			{
 				((ToggleButton)button).IsEnabled = availableAnimations.Contains((ChartEffectAnimation)Enum.Parse(typeof(ChartEffectAnimation), ((ToggleButton)button).Tag.ToString(), true));
+			}
+
+			var parentElement = GetParentElement(selectedItem);
+			var childrenElements = GetChildrenElements(selectedItem);
+			foreach (var item in timeLineItems.Where(x => x.Element == selectedItem || x.Element == parentElement || childrenElements.Contains(x.Element)))
+			{
+				var unavailableAnimations = GetUnavailableAnimations(item.Animation);
+				if (unavailableAnimations == null) continue;
+				foreach (var animation in unavailableAnimations)
+				{
+					DisableAnimation(buttonsPanel, animation);
+				}
 			}
 		}
 

@@ -118,10 +118,10 @@ namespace Dorlalix.P5.Silverlight.ChartAnimationEditor.DragDrop
 		public double TextBlockOffset
 		{
 			get { return m_TextBlockOffset; }
-			// Places the caption grid so its right edge, plus a 15 px gap, sits at value minus the
-			// current scroll offset. With value 400, offset 0 and a grid width of 300, the left
-			// edge is 85.
-			set { Canvas.SetLeft(m_GridBlock, value - m_TextBlockOffset - (m_GridBlock.Width + 15)); }
+			// Places the caption grid so its right edge, plus a 15 px gap, sits at value plus the
+			// current scroll offset, as the scroll handler keeps it. With value 400, offset 0 and
+			// a grid width of 300, the left edge is 85.
+			set { Canvas.SetLeft(m_GridBlock, value + m_TextBlockOffset - (m_GridBlock.Width + 15)); }
 		}
 
 		public SerieElement Serie { get; set; }

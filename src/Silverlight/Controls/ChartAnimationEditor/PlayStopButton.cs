@@ -40,12 +40,29 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             new PropertyMetadata(PlayStopState.Play, OnStateChanged));
 
         /// <summary>
-        /// Runs only when State actually changes, so with the default Play the tooltip stays empty
-        /// until a switch to Stop and back.
+        /// Runs when State changes, and through OnTextChanged when PlayText or StopText changes.
         /// </summary>
         private static void OnStateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             (sender as PlayStopButton).ChangeState((PlayStopState)args.NewValue);
+        }
+
+        /// <summary>
+        /// Shows the new PlayText or StopText at once when it belongs to the current state.
+        /// </summary>
+        private static void OnTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+        {
+            (sender as PlayStopButton).ChangeState((sender as PlayStopButton).State);
+        }
+
+        /// <summary>
+        /// The images follow PlaySource and StopSource however they are set. A null Uri makes the
+        /// BitmapImage constructor throw.
+        /// </summary>
+        private static void OnSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+        {
+            var image = args.Property == PlaySourceProperty ? (sender as PlayStopButton).m_PlayImage : (sender as PlayStopButton).m_StopImage;
+            image.Source = new BitmapImage((Uri)args.NewValue);
         }
 
         /// <summary>
@@ -57,9 +74,6 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             set 
             { 
                 SetValue(PlaySourceProperty, value);
-                // Only a direct call to this setter updates the image; values set through XAML
-                // binding or SetValue skip it. A null Uri makes the BitmapImage constructor throw.
-                m_PlayImage.Source = new BitmapImage(value);                
             }
         }
 
@@ -71,7 +85,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             "PlaySource", 
             typeof(Uri), 
             typeof(PlayStopButton), 
-            new PropertyMetadata( null)); 
+            new PropertyMetadata(null, OnSourceChanged)); 
         
         /// <summary>
         /// Получение/Установка картинки, которая отображается в состоянии Stop
@@ -82,9 +96,6 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             set 
             { 
                 SetValue(StopSourceProperty, value);
-                // Same rule as PlaySource: only a direct call to this setter updates the stop
-                // image.
-                m_StopImage.Source = new BitmapImage(value);                     
             }
         }
 
@@ -93,7 +104,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             "StopSource",
             typeof(Uri),
             typeof(PlayStopButton),
-            new PropertyMetadata(null));
+            new PropertyMetadata(null, OnSourceChanged));
 
         /// <summary>
         /// Получение/Установка подсказки
@@ -112,7 +123,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             "PlayText", 
             typeof(string), 
             typeof(PlayStopButton), 
-            new PropertyMetadata(string.Empty));
+            new PropertyMetadata(string.Empty, OnTextChanged));
 
         /// <summary>
         /// Получение/Установка подсказки
@@ -131,7 +142,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
             "StopText",
             typeof(string),
             typeof(PlayStopButton),
-            new PropertyMetadata(string.Empty));
+            new PropertyMetadata(string.Empty, OnTextChanged));
 
         /// <summary>
         /// Событие, возникающее при нажатии на кнопку в состоянии Play
@@ -148,8 +159,8 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
         /// </summary>
         public PlayStopButton()
         {
-            // Both images exist before any PlaySource/StopSource setter runs; those setters write
-            // to them directly.
+            // Both images exist before any PlaySource/StopSource value arrives; OnSourceChanged
+            // writes to them.
             m_PlayImage = new Image() { Stretch = Stretch.Fill };
             m_StopImage = new Image() { Stretch = Stretch.Fill };
             Content = m_PlayImage;
@@ -167,8 +178,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
 
         /// <summary>
         /// Play shows the play image and PlayText; any other value shows the stop image and
-        /// StopText. The text is copied at switch time, so later PlayText/StopText changes appear
-        /// only after the next switch.
+        /// StopText. The text is copied at switch time and again when PlayText/StopText change.
         /// </summary>
         private void ChangeState(PlayStopState state)
         {

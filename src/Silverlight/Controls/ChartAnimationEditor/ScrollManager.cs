@@ -120,12 +120,12 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
                 {
                     var item = (ScrollBar)VisualTreeHelper.GetChild(child, i);
 
-                    if (item.Orientation == Orientation.Horizontal)
+                    if (item.Orientation == Orientation.Horizontal && m_HorizontalScrollBar == null)
                     {
                         m_HorizontalScrollBar = item;
                         // Scroll events are forwarded through the handler fields, so handlers
-                        // added after this point are still called. Calling Initialize again
-                        // attaches a second forwarder, and events are then raised twice.
+                        // added after this point are still called. A bar already found is
+                        // skipped, so calling Initialize again attaches no second forwarder.
                         m_HorizontalScrollBar.Scroll += delegate(object o, ScrollEventArgs e)
                         {
                             if (horizontalScrollHandler != null)
@@ -134,7 +134,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor
                             }
                         };
                     }
-                    else if (item.Orientation == Orientation.Vertical)
+                    else if (item.Orientation == Orientation.Vertical && m_VerticalScrollBar == null)
                     {
                         m_VerticalScrollBar = item;
                         m_VerticalScrollBar.Scroll += delegate(object o, ScrollEventArgs e)

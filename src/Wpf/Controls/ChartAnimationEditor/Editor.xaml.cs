@@ -177,7 +177,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 			}
 			set
 			{
-				// Each non-null set reloads the chart and appends the series to the tree again.
+				// Each non-null set reloads the chart and replaces the series in the tree.
 				if (value != null)
 					this.LoadData(value);
 			}
@@ -292,59 +292,64 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 				(string)GetValue(ClientCultureProperty));
 
 			// The flag makes GetXml return an empty string while items are being added, so
-			// handlers reacting to each added item do not serialize a half-built timeline. An
-			// empty string returns here with the flag still set.
+			// handlers reacting to each added item do not serialize a half-built timeline. It is
+			// cleared however parsing ends, so a malformed Int32 or Double, or a missing attribute,
+			// leaves the items added so far for GetXml.
 			m_IsSettingsParsing = true;
-			if (String.IsNullOrEmpty(settings)) return;
-			var doc = XDocument.Parse(settings);
-
-			SettingsElements element;
-			foreach (var el in doc.Root.Elements())
+			try
 			{
-				try
+				if (String.IsNullOrEmpty(settings)) return;
+				var doc = XDocument.Parse(settings);
+
+				SettingsElements element;
+				foreach (var el in doc.Root.Elements())
 				{
-					// Root children whose name does not match a SettingsElements value, compared
-					// without case, are skipped rather than failing the whole load.
-					element = (SettingsElements)Enum.Parse(typeof(SettingsElements), el.Name.LocalName, true);
-				}
-				catch (ArgumentException)
-				{
-					continue;
-				}
-				switch (element)
-				{
-					case SettingsElements.Animations:
-						ParseSeriesAnimations(el);
-						break;
-					case SettingsElements.LabelAnimations:
-						ParseLabelAnimations(el);
-						break;
-					case SettingsElements.LegendAnimations:
-						ParseLegendAnimations(el);
-						break;
-					case SettingsElements.AxisesAnimations:
-						ParseAxisAnimations(el);
-						break;
-					case SettingsElements.AxisHeaderAnimations:
-						ParseAxisHeadersAnimations(el);
-						break;
-					case SettingsElements.AxisCaptionAnimations:
-						ParseAxisCaptionAnimations(el);
-						break;
-					case SettingsElements.DiagramCaptionAnimations:
-						ParseDiagramCaptionAnimations(el);
-						break;
-					case SettingsElements.SeriesLabelAnimations:
-						ParseSerieLabelAnimations(el);
-						break;
-					case SettingsElements.PlotAreaAnimations:
-						ParsePlotAreaAnimations(el);
-						break;
+					try
+					{
+						// Root children whose name does not match a SettingsElements value, compared
+						// without case, are skipped rather than failing the whole load.
+						element = (SettingsElements)Enum.Parse(typeof(SettingsElements), el.Name.LocalName, true);
+					}
+					catch (ArgumentException)
+					{
+						continue;
+					}
+					switch (element)
+					{
+						case SettingsElements.Animations:
+							ParseSeriesAnimations(el);
+							break;
+						case SettingsElements.LabelAnimations:
+							ParseLabelAnimations(el);
+							break;
+						case SettingsElements.LegendAnimations:
+							ParseLegendAnimations(el);
+							break;
+						case SettingsElements.AxisesAnimations:
+							ParseAxisAnimations(el);
+							break;
+						case SettingsElements.AxisHeaderAnimations:
+							ParseAxisHeadersAnimations(el);
+							break;
+						case SettingsElements.AxisCaptionAnimations:
+							ParseAxisCaptionAnimations(el);
+							break;
+						case SettingsElements.DiagramCaptionAnimations:
+							ParseDiagramCaptionAnimations(el);
+							break;
+						case SettingsElements.SeriesLabelAnimations:
+							ParseSerieLabelAnimations(el);
+							break;
+						case SettingsElements.PlotAreaAnimations:
+							ParsePlotAreaAnimations(el);
+							break;
+					}
 				}
 			}
-			// This is reached only when parsing does not throw. A malformed Int32 or Double, or a
-			// missing attribute, leaves the flag set and GetXml keeps returning empty.
-			m_IsSettingsParsing = false;
+			finally
+			{
+				m_IsSettingsParsing = false;
+			}
 			if (_timelinechangedhandler != null) _timelinechangedhandler();
 		}
 
@@ -678,12 +683,15 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 			ApplyTreeNodesVisibility(m_AvailableElements, diagramTreeView.Items);
 			ApplyResourceHeaders();
 			List<SerieElement> series = GetSeries(workXml);
+			// The series nodes of the chart loaded before are taken out, so a reload lists each
+			// series once.
+			foreach (var item in Series.Items.Cast<TreeViewItem>().Where(x => x.Tag != null).ToList())
+				Series.Items.Remove(item);
 			foreach (var item in series)
 			{
 				// Inserting at index 0 in descending index order leaves the series in ascending
 				// order above DiagramLabels. Series nodes have no Name, and that is how the tree
-				// and the selection handler recognise them. Calling LoadData again adds the series
-				// a second time.
+				// and the selection handler recognise them.
 				Series.Items.Insert(0, new TreeViewItem()
 				{
 					Header = new TextBlock() { Text = item.Title, Foreground=new SolidColorBrush(Colors.Black) },
@@ -1184,7 +1192,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor
 				applySeries.Children.Cast<ToggleButton>().All(x =>
 					{
 						x.IsChecked = false;
-						x.IsEnabled = this.IsEnabled;
+						x.IsEnabled = isSerie;
 						return true;
 					});
 				if (isSerie)

@@ -34,7 +34,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor.Resources
                 AnimationsHelper.EditorType.Namespace);
             // For example, with culture "ru-RU" it looks for
             // "<namespace>.Resources.Stringsru-RU.resources".
-            if (assembly.GetManifestResourceStream(nameResource + cultureName + ".resources") != null)
+            if (assembly.GetManifestResourceInfo(nameResource + cultureName + ".resources") != null)
             {
                 nameResource = nameResource + cultureName;
             }
@@ -56,7 +56,7 @@ namespace Dorlalix.P5.Silverlight.Controls.ChartAnimationEditor.Resources
                     Assembly assembly = Assembly.GetExecutingAssembly();
                     string nameResource = string.Format("{0}.Resources.Strings",
                         AnimationsHelper.EditorType.Namespace);
-                    if (assembly.GetManifestResourceStream(nameResource + CultureInfo.CurrentUICulture.Name + ".resources") != null)
+                    if (assembly.GetManifestResourceInfo(nameResource + CultureInfo.CurrentUICulture.Name + ".resources") != null)
                     {
                         nameResource = nameResource + CultureInfo.CurrentUICulture.Name;
                     }

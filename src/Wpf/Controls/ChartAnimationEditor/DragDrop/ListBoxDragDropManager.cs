@@ -319,6 +319,8 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
             {
                 this.TimeLineChanged();
             }
+            // A layout pass puts the new entry into the visual tree before its transform is taken.
+            this.ListBox.UpdateLayout();
             //count textblock transform for adorner
             GeneralTransform textBlockTransform = this.ParentLayoutElement.TransformToVisual(lbi);
             item.PointTransform = textBlockTransform;
@@ -442,8 +444,9 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
 
         private void ListBox_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            // No distance threshold applies: the first move after a valid press starts the drag.
-            if (!this.canInitiateDrag)
+            // No distance threshold applies: the first move after a valid press starts the drag,
+            // while the left button is still held.
+            if (!this.canInitiateDrag || e.LeftButton != MouseButtonState.Pressed)
             {
                 return;
             }

@@ -535,8 +535,9 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
 				if (this.treeView.SelectedItem != null)
 				{
 					// This runs before the click changes the selection, so SelectedItem is
-					// whatever was selected before this press.
-					this.ptMouseDown = e.GetPosition((this.treeView.SelectedItem as TreeViewItem).Header as IInputElement);
+					// whatever was selected before this press. The point is kept in tree
+					// coordinates, as HasCursorLeftDragThreshold reads it.
+					this.ptMouseDown = e.GetPosition(this.treeView);
 					this.indexToSelect = index;
 				}
 			}
@@ -678,7 +679,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
 		/// </summary>
 		private void treeView_Drop(object sender, DragEventArgs e)
 		{
-			if (sender is TreeView)
+			if (!(sender is TreeView))
 				return;
 
 			if (this.ItemUnderDragCursor != null)
@@ -699,7 +700,7 @@ namespace Dorlalix.P5.Wpf.Controls.ChartAnimationEditor.DragDrop
 				return;
 
 			// Get the collection of items shown by the TreeView.
-			ObservableCollection<ItemType> tvSource = this.treeView.Items as ObservableCollection<ItemType>;
+			ItemCollection tvSource = this.treeView.Items;
 
 			int oldIndex = tvSource.IndexOf(selectedObject);
 			int newIndex = this.IndexUnderDragCursor;
